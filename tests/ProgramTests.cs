@@ -1,10 +1,11 @@
 using System.Diagnostics;
 using System.IO;
+using System.Linq;
 using Xunit;
 
 namespace 羽搜.Tests
 {
-    public class ProgramTests
+    public class ProgramTests : StandIn
     {
         // Runs the built program as users run it: dotnet on 羽搜.dll, beside its own runtimeconfig and deps files.
         internal static (int code, string output, string error) start(string proxy, params string[] args)
@@ -31,6 +32,19 @@ namespace 羽搜.Tests
             Assert.Equal(1, code);
             Assert.Equal("", output);
             Assert.StartsWith("usage: 羽搜 <keyword> [page]", error);
+        }
+
+        // The program's own bin holds neither library, so its hits also show that they load from its resources.
+        [Fact]
+        public void prints_the_hits_of_every_working_site()
+        {
+            string[] sites = { "BT蚂蚁", "BTKitty", "兔子网", "樱桃BT", "蜘蛛网", "SubHD字幕组" };
+
+            var (code, output, error) = start(Proxy, "地球");
+
+            Assert.Equal(0, code);
+            Assert.Equal(sites.SelectMany(site => Page1.Select(name => $"{site}\t{name}")),
+                output.Split('\n', System.StringSplitOptions.RemoveEmptyEntries).Select(line => string.Join("\t", line.Split('\t').Take(2))));
         }
     }
 }
