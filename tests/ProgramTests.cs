@@ -43,8 +43,21 @@ namespace 羽搜.Tests
             var (code, output, error) = start(Proxy, "地球");
 
             Assert.Equal(0, code);
+            Assert.Equal("", error);
             Assert.Equal(sites.SelectMany(site => Page1.Select(name => $"{site}\t{name}")),
                 output.Split('\n', System.StringSplitOptions.RemoveEmptyEntries).Select(line => string.Join("\t", line.Split('\t').Take(2))));
+        }
+
+        [Fact]
+        public void a_failing_site_gets_one_error_line_and_the_rest_go_on()
+        {
+            // Nothing listens on port 1, so every site that asks fails; BTKitty gives its null instead.
+            var (code, output, error) = start("http://127.0.0.1:1", "地球");
+
+            Assert.Equal(0, code);
+            Assert.Equal("", output);
+            Assert.Equal(new[] { "BTAntSplider", "TuziSplider", "YingTaoSplider", "ZhizhuSplider", "SubHDSplider" },
+                error.Split('\n', System.StringSplitOptions.RemoveEmptyEntries).Select(line => line.Split(':')[0]));
         }
     }
 }

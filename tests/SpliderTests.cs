@@ -47,5 +47,31 @@ namespace 羽搜.Tests
         [Fact]
         public void SubHD_gives_the_ajax_download_address() => hits(new SubHDSplider(new HttpClient()),
             e => new SpliderResult { Name = e.Name, Origin = "SubHD字幕组", ThunderUrl = e.Download });
+
+        [Theory]
+        [InlineData(typeof(BTAntSplider))]
+        [InlineData(typeof(BTKittySplidr))]
+        [InlineData(typeof(TuziSplider))]
+        [InlineData(typeof(YingTaoSplider))]
+        [InlineData(typeof(ZhizhuSplider))]
+        [InlineData(typeof(SubHDSplider))]
+        public void a_keyword_with_no_hits_gives_nothing(Type type)
+        {
+            var splider = (Splider)Activator.CreateInstance(type, new HttpClient());
+
+            Assert.Empty(splider.run("没有这个词", 1));
+        }
+
+        [Fact]
+        public void BTKitty_without_a_token_yields_a_single_null()
+        {
+            Assert.Null(Assert.Single(new BTKittySplidr(new HttpClient()).run("", 1)));
+        }
+
+        [Fact]
+        public void DiggBT_has_no_search_of_its_own()
+        {
+            Assert.Null(new DiggBTSplider(new HttpClient()).run("地球", 1));
+        }
     }
 }

@@ -20,9 +20,8 @@ namespace 羽搜.Extensions
             byte[] byStr = System.Text.Encoding.UTF8.GetBytes(text); //默认是System.Text.Encoding.Default.GetBytes(str)
             for (int i = 0; i < byStr.Length; i++)
             {
-                // Hex digits are lowercase and unpadded, so bytes below 0x10 give one digit: 0x0A
-                // becomes "%a", while 0xE4 becomes "%e4".
-                sb.Append("%" + Convert.ToString(byStr[i], 16));
+                // Two lowercase hex digits a byte: 0x0A becomes "%0a", 0xE4 becomes "%e4".
+                sb.Append("%" + Convert.ToString(byStr[i], 16).PadLeft(2, '0'));
             }
             return (sb.ToString());
         }

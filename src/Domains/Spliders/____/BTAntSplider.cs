@@ -20,10 +20,13 @@ namespace 羽搜.Domains.Spliders.种子搜索
             HtmlDocument document = new HtmlDocument();
             document.LoadHtml(Client.GetStringAsync(url).Result);
 
-            // SelectNodes gives null when nothing matches, so a page with no hits makes the
-            // foreach throw.
+            // SelectNodes gives null when nothing matches, so a page with no hits yields nothing.
             HtmlNodeCollection titles = document.DocumentNode.SelectNodes("//*[@id=\"wall\"]/div/div[1]/a");
 
+            if (titles == null)
+            {
+                yield break;
+            }
             foreach (var title in titles)
             {
                 // Each hit costs one more blocking request, made only when the enumerator reaches

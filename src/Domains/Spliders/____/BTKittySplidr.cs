@@ -37,6 +37,11 @@ namespace 羽搜.Domains.Spliders.种子搜索
             document.LoadHtml(Client.GetStringAsync(url).Result);
             var titles = document.DocumentNode.SelectNodes("/html/body/div[1]/div[3]/div/dl/dt/a");
 
+            if (titles == null)
+            {
+                yield break;
+            }
+
             foreach (var title in titles)
             {
                 yield return spliding_single(title.GetAttributeValue("href", ""));

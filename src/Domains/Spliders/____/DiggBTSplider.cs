@@ -19,7 +19,7 @@ namespace 羽搜.Domains.Spliders.种子搜索
         /// </summary>
         public override IEnumerable<SpliderResult> run(string word, int page)
         {
-            string url = String.Format("{0}/", new object[0]);
+            string url = String.Format("{0}/", Url);
             return null;
         }
     }

@@ -23,8 +23,12 @@ namespace 羽搜.Domains.Spliders.字幕搜索
             string html = Client.GetStringAsync(url).Result;
             document.LoadHtml(html);
             // The absolute XPath depends on the exact page layout. A page with no matches gives
-            // null and the loop throws.
+            // null and yields nothing.
             var results = document.DocumentNode.SelectNodes("/html[1]/body[1]/div[5]/div[1]/div[1]/div/div[2]/div[2]/a[1]");
+            if (results == null)
+            {
+                yield break;
+            }
 
             foreach (var result in results)
             {

@@ -22,7 +22,11 @@ namespace 羽搜.Domains.Spliders.种子搜索
             document.LoadHtml(Client.GetStringAsync(url).Result);
             var results = document.DocumentNode.SelectNodes("//*[@id=\"wall\"]/div[2]/div/div/h3/a");
 
-            // A page without matches leaves results null and the foreach throws.
+            // A page without matches leaves results null and yields nothing.
+            if (results == null)
+            {
+                yield break;
+            }
             foreach (var item in results)
             {
                 yield return spliding_single(item.GetAttributeValue("href", ""));

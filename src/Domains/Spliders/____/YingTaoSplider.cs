@@ -28,7 +28,11 @@ namespace 羽搜.Domains.Spliders.种子搜索
             document.LoadHtml(Client.GetStringAsync(url).Result);
             var results = document.DocumentNode.SelectNodes("//*[@id=\"content\"]/div/div/a");
 
-            // A page without matches leaves results null and the loop throws.
+            // A page without matches leaves results null and yields nothing.
+            if (results == null)
+            {
+                yield break;
+            }
             foreach (var result in results)
             {
                 yield return spliding_single(result.GetAttributeValue("href", ""));

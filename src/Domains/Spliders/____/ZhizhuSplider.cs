@@ -27,6 +27,10 @@ namespace 羽搜.Domains.Spliders.种子搜索
 
             // Only the first dl block of hits is read.
             var results = document.DocumentNode.SelectNodes("/html/body/div[3]/div/div/div[1]/dl[1]/dt/a");
+            if (results == null)
+            {
+                yield break;
+            }
             foreach (var result in results)
             {
                 yield return splider_single(result.GetAttributeValue("href", ""));
