@@ -1,3 +1,4 @@
+using System;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
@@ -11,7 +12,7 @@ namespace 羽搜.Tests
         internal static (int code, string output, string error) start(string proxy, params string[] args)
         {
             var info = new ProcessStartInfo("dotnet") { RedirectStandardOutput = true, RedirectStandardError = true };
-            info.ArgumentList.Add(Path.Combine(System.AppContext.BaseDirectory, "羽搜.dll"));
+            info.ArgumentList.Add(Path.Combine(AppContext.BaseDirectory, "羽搜.dll"));
             foreach (string arg in args)
             {
                 info.ArgumentList.Add(arg);
@@ -45,7 +46,7 @@ namespace 羽搜.Tests
             Assert.Equal(0, code);
             Assert.Equal("", error);
             Assert.Equal(sites.SelectMany(site => Page1.Select(name => $"{site}\t{name}")),
-                output.Split('\n', System.StringSplitOptions.RemoveEmptyEntries).Select(line => string.Join("\t", line.Split('\t').Take(2))));
+                output.Split('\n', StringSplitOptions.RemoveEmptyEntries).Select(line => string.Join("\t", line.Split('\t').Take(2))));
         }
 
         [Fact]
@@ -57,7 +58,7 @@ namespace 羽搜.Tests
             Assert.Equal(0, code);
             Assert.Equal("", output);
             Assert.Equal(new[] { "BTAntSplider", "TuziSplider", "YingTaoSplider", "ZhizhuSplider", "SubHDSplider" },
-                error.Split('\n', System.StringSplitOptions.RemoveEmptyEntries).Select(line => line.Split(':')[0]));
+                error.Split('\n', StringSplitOptions.RemoveEmptyEntries).Select(line => line.Split(':')[0]));
         }
     }
 }
