@@ -29,7 +29,8 @@ namespace 羽搜.Stubs
     public static class Sites
     {
         public static readonly Entry[] Catalogue = File.ReadAllLines(Path.Combine(AppContext.BaseDirectory, "catalogue.txt"))
-            .Select((line, i) => new Entry(i + 1, line.Split('\t')[0], line.Split('\t')[1]))
+            .Select(line => line.Split('\t'))
+            .Select((fields, i) => new Entry(i + 1, fields[0], fields[1]))
             .ToArray();
 
         // For each host: its search address, its list page of hits, and an entry's page, at /item/{id}.html.
