@@ -1,4 +1,5 @@
 using HtmlAgilityPack;
+using System;
 using System.Collections.Generic;
 using System.Net.Http;
 
@@ -15,8 +16,8 @@ namespace 羽搜.Domains.Spliders.种子搜索
 
         public override IEnumerable<SpliderResult> run(string word, int page)
         {
-            // The keyword is placed into the path as given, without escaping.
-            string url = $"{Url}/search/{word}-first-asc-{page}";
+            // The keyword is escaped into the path, so "#", "?" or "/" stay in the search.
+            string url = $"{Url}/search/{Uri.EscapeDataString(word)}-first-asc-{page}";
             HtmlDocument document = new HtmlDocument();
             document.LoadHtml(Client.GetStringAsync(url).Result);
 

@@ -1,5 +1,6 @@
 using HtmlAgilityPack;
 using Newtonsoft.Json;
+using System;
 using System.Collections.Generic;
 using System.Net.Http;
 
@@ -16,9 +17,9 @@ namespace 羽搜.Domains.Spliders.字幕搜索
 
         public override IEnumerable<SpliderResult> run(string word, int page)
         {
-            // The keyword is placed into the path unescaped. Every result here describes a
+            // The keyword is escaped into the path. Every result here describes a
             // subtitle, not a torrent.
-            string url = $"{Url}/search0/{word}/all/page/{page}";
+            string url = $"{Url}/search0/{Uri.EscapeDataString(word)}/all/page/{page}";
             HtmlDocument document = new HtmlDocument();
             string html = Client.GetStringAsync(url).Result;
             document.LoadHtml(html);

@@ -1,4 +1,5 @@
 using HtmlAgilityPack;
+using System;
 using System.Collections.Generic;
 using System.Net.Http;
 
@@ -22,8 +23,8 @@ namespace 羽搜.Domains.Spliders.种子搜索
 
         public override IEnumerable<SpliderResult> run(string word, int page)
         {
-            // Keyword and page are put into the query string unescaped.
-            string url = $"{Url}/search?keyword={word}&p={page}";
+            // The keyword is escaped, so "&", "#" or "+" do not break the query string.
+            string url = $"{Url}/search?keyword={Uri.EscapeDataString(word)}&p={page}";
             HtmlDocument document = new HtmlDocument();
             document.LoadHtml(Client.GetStringAsync(url).Result);
             var results = document.DocumentNode.SelectNodes("//*[@id=\"content\"]/div/div/a");

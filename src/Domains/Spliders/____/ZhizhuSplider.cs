@@ -1,4 +1,5 @@
 using HtmlAgilityPack;
+using System;
 using System.Collections.Generic;
 using 羽搜.Extensions;
 using System.Net.Http;
@@ -19,7 +20,7 @@ namespace 羽搜.Domains.Spliders.种子搜索
 
         public override IEnumerable<SpliderResult> run(string word, int page)
         {
-            var url = $"{Url}so/{word}-first-asc-{page}";
+            var url = $"{Url}so/{Uri.EscapeDataString(word)}-first-asc-{page}";
 
             var html = Client.GetStringAsync(url).Result;
             HtmlDocument document = new HtmlDocument();
