@@ -1,7 +1,7 @@
 using HtmlAgilityPack;
-using System;
 using System.Collections.Generic;
 using System.Net.Http;
+using 羽搜.Extensions;
 
 namespace 羽搜.Domains.Spliders.种子搜索
 {
@@ -17,7 +17,7 @@ namespace 羽搜.Domains.Spliders.种子搜索
         public override IEnumerable<SpliderResult> run(string word, int page)
         {
             // The keyword is escaped into the path, so "#", "?" or "/" stay in the search.
-            string url = $"{Url}/search/{Uri.EscapeDataString(word)}-first-asc-{page}";
+            string url = $"{Url}/search/{word.url_encode()}-first-asc-{page}";
             HtmlDocument document = new HtmlDocument();
             document.LoadHtml(Client.GetStringAsync(url).Result);
 

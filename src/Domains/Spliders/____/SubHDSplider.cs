@@ -1,8 +1,8 @@
 using HtmlAgilityPack;
 using Newtonsoft.Json;
-using System;
 using System.Collections.Generic;
 using System.Net.Http;
+using 羽搜.Extensions;
 
 namespace 羽搜.Domains.Spliders.字幕搜索
 {
@@ -19,7 +19,7 @@ namespace 羽搜.Domains.Spliders.字幕搜索
         {
             // The keyword is escaped into the path. Every result here describes a
             // subtitle, not a torrent.
-            string url = $"{Url}/search0/{Uri.EscapeDataString(word)}/all/page/{page}";
+            string url = $"{Url}/search0/{word.url_encode()}/all/page/{page}";
             HtmlDocument document = new HtmlDocument();
             string html = Client.GetStringAsync(url).Result;
             document.LoadHtml(html);

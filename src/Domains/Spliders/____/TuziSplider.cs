@@ -17,7 +17,7 @@ namespace 羽搜.Domains.Spliders.种子搜索
         public override IEnumerable<SpliderResult> run(string word, int page)
         {
             // The keyword goes into the path escaped, and page selects "default-{page}.html".
-            string url = $"{Url}/search/{Uri.EscapeDataString(word)}/default-{page}.html";
+            string url = $"{Url}/search/{word.url_encode()}/default-{page}.html";
             HtmlDocument document = new HtmlDocument();
             document.LoadHtml(Client.GetStringAsync(url).Result);
             var results = document.DocumentNode.SelectNodes("//*[@id=\"wall\"]/div[2]/div/div/h3/a");

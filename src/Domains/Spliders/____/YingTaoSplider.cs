@@ -1,7 +1,7 @@
 using HtmlAgilityPack;
-using System;
 using System.Collections.Generic;
 using System.Net.Http;
+using 羽搜.Extensions;
 
 namespace 羽搜.Domains.Spliders.种子搜索
 {
@@ -24,7 +24,7 @@ namespace 羽搜.Domains.Spliders.种子搜索
         public override IEnumerable<SpliderResult> run(string word, int page)
         {
             // The keyword is escaped, so "&", "#" or "+" do not break the query string.
-            string url = $"{Url}/search?keyword={Uri.EscapeDataString(word)}&p={page}";
+            string url = $"{Url}/search?keyword={word.url_encode()}&p={page}";
             HtmlDocument document = new HtmlDocument();
             document.LoadHtml(Client.GetStringAsync(url).Result);
             var results = document.DocumentNode.SelectNodes("//*[@id=\"content\"]/div/div/a");

@@ -1,5 +1,4 @@
 using HtmlAgilityPack;
-using System;
 using System.Collections.Generic;
 using 羽搜.Extensions;
 using System.Net.Http;
@@ -20,7 +19,7 @@ namespace 羽搜.Domains.Spliders.种子搜索
 
         public override IEnumerable<SpliderResult> run(string word, int page)
         {
-            var url = $"{Url}so/{Uri.EscapeDataString(word)}-first-asc-{page}";
+            var url = $"{Url}so/{word.url_encode()}-first-asc-{page}";
 
             var html = Client.GetStringAsync(url).Result;
             HtmlDocument document = new HtmlDocument();
