@@ -33,11 +33,11 @@ namespace 羽搜.Domains.Spliders.字幕搜索
 
             foreach (var result in results)
             {
-                yield return splding_single(result.GetAttributeValue("href", ""));
+                yield return spliding_single(result.GetAttributeValue("href", ""));
             }
         }
 
-        private SpliderResult splding_single(string url)
+        private SpliderResult spliding_single(string url)
         {
             string real_url = $"{Url}{url}";
 

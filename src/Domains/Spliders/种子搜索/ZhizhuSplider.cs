@@ -33,11 +33,11 @@ namespace 羽搜.Domains.Spliders.种子搜索
             }
             foreach (var result in results)
             {
-                yield return splider_single(result.GetAttributeValue("href", ""));
+                yield return spliding_single(result.GetAttributeValue("href", ""));
             }
         }
 
-        private SpliderResult splider_single(string url)
+        private SpliderResult spliding_single(string url)
         {
             // The href is appended straight after the slash-ended Url.
             string real_url = $"{Url}{url}";
